@@ -373,15 +373,16 @@ namespace StudioOpcManaged.XmlClient
                 ReplyItemList replyList;
                 OPCError[] erros;
                 ReplyBase reply = _asyncReadServer.EndRead(ar, out replyList, out erros);
-                CompleteRead(reply, replyList, erros, _asyncReadCallBack);
+                CompleteRead(reply, replyList, erros, _asyncReadCallBack, (int[])ar.AsyncState);
             }
             catch (Exception e)
             {
             }
         }
 
-        private void CompleteRead(ReplyBase reply, ReplyItemList replyList, OPCError[] err, IStudioOpcClientCallBacks callbacks)
+        private void CompleteRead(ReplyBase reply, ReplyItemList replyList, OPCError[] err, IStudioOpcClientCallBacks callbacks, int[] itemToItemValue = null)
         {
+            int[] _itemToItemValue = itemToItemValue ?? this._itemToItemValue;
             try
             {
                 if (callbacks != null && reply != null)
@@ -411,8 +412,8 @@ namespace StudioOpcManaged.XmlClient
                                 StatusType.eReadStatus,
                                 new StudioXmlStatus(-1, String.Format(Strings.ReadError)));
                         }
+                        callbacks.OnCompleteRead(_number);
                     }
-                    callbacks.OnCompleteRead(_number);
                     return;
                 }
                 else
@@ -456,7 +457,8 @@ namespace StudioOpcManaged.XmlClient
             }
             finally
             {
-                callbacks.OnCompleteRead(_number);
+                if (callbacks != null)
+                    callbacks.OnCompleteRead(_number);
             }
         }
 
@@ -581,7 +583,8 @@ namespace StudioOpcManaged.XmlClient
 
                 if (bAsync)
                 {
-                    object reqHandle = "read";
+                    // the async reply is mapped with this request's own item map.
+                    object reqHandle = _itemToItemValue;
                     _asyncReadCallBack = callbacks;
                     server.BeginRead(options, itemList, ReadResult, reqHandle);
                 }
@@ -730,7 +733,7 @@ namespace StudioOpcManaged.XmlClient
 
                 nChunks = (WriteRequestPending.MaxItemsPerWrite > 0) ? WriteRequestPending.values.Length / WriteRequestPending.MaxItemsPerWrite : 1;
 
-                if (_items.Length % WriteRequestPending.MaxItemsPerWrite != 0)
+                if (WriteRequestPending.values.Length % WriteRequestPending.MaxItemsPerWrite != 0)
                 {
                     nChunks += 1;
                 }
@@ -932,7 +935,8 @@ namespace StudioOpcManaged.XmlClient
 
                 if (bAsync)
                 {
-                    object reqHandle = "write";
+                    // the async reply is mapped with this request's own item map.
+                    object reqHandle = _itemToItemValue;
                     _asyncReadCallBack = callbacks;
 
                     server.BeginWrite(options, itemList, true, WriteResult, reqHandle);
@@ -961,7 +965,7 @@ namespace StudioOpcManaged.XmlClient
                 ReplyItemList replyList;
                 OPCError[] erros;
                 ReplyBase reply = _asyncReadServer.EndWrite(ar, out replyList, out erros);
-                CompleteWrite(reply, replyList, erros, _asyncReadCallBack);
+                CompleteWrite(reply, replyList, erros, _asyncReadCallBack, (int[])ar.AsyncState);
             }
             catch (Exception e)
             {
@@ -969,8 +973,9 @@ namespace StudioOpcManaged.XmlClient
             }
         }
 
-        private void CompleteWrite(ReplyBase reply, ReplyItemList replyList, OPCError[] err, IStudioOpcClientCallBacks callbacks)
+        private void CompleteWrite(ReplyBase reply, ReplyItemList replyList, OPCError[] err, IStudioOpcClientCallBacks callbacks, int[] itemToItemValue = null)
         {
+            int[] _itemToItemValue = itemToItemValue ?? this._itemToItemValue;
             try
             {
                 if (callbacks != null && reply != null)
@@ -1014,7 +1019,7 @@ namespace StudioOpcManaged.XmlClient
                         // pass data changes back to callback.
                         for (int ii = 0; ii < oNChunks; ii++)
                         {
-                            OnDataChange(ii + indexGroup, itemValue[_itemToItemValue[ii]], callbacks, "Write");
+                            OnDataChange(Convert.ToInt32(itemValue[_itemToItemValue[ii]].ClientItemHandle), itemValue[_itemToItemValue[ii]], callbacks, "Write");
                         }
                     }
                     else
@@ -1172,7 +1177,8 @@ namespace StudioOpcManaged.XmlClient
 
                 if (bAsync)
                 {
-                    object reqHandle = "read";
+                    // the async reply is mapped with this request's own item map.
+                    object reqHandle = _itemToItemValue;
                     _asyncReadCallBack = callbacks;
                     server.BeginRead(options, itemList, ReadResult, reqHandle);
                 }
