@@ -56,7 +56,7 @@ namespace xmldanet
                 if (!_servers.TryGetValue(key, out server))
                 {
                     server = new StandInServer();
-                    server.Load(Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "OpcServerItems.txt"));
+                    server.Load(Path.Combine(Path.GetDirectoryName(new Uri(typeof(StandInServer).Assembly.CodeBase).LocalPath), "OpcServerItems.txt"));
                     _servers.Add(key, server);
                 }
                 return server;
