@@ -10,7 +10,7 @@ namespace Tests
     public class StudioOpcDialogTests
     {
         // Once a form of type T is open, runs act on it from a timer on the same thread.
-        static void WhenOpen<T>(Action<T> act) where T : Form
+        internal static void WhenOpen<T>(Action<T> act) where T : Form
         {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -32,7 +32,7 @@ namespace Tests
             return () => caption;
         }
 
-        static T Find<T>(Form form, string name) where T : Control
+        internal static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls[name];
         }
