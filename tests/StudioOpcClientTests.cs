@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Tests
 {
+    // StudioXmlOpcClient makes a Windows Forms control.
+    [Collection("Windows Forms")]
     public class StudioOpcClientTests
     {
         [Fact]
@@ -98,7 +100,9 @@ namespace Tests
             client.SetItem(0, 0, "Plant/Tank1/Level", "", true);
             client.EnableGroup(0, true);
             Assert.True(host.WaitFor("eConnectionStatus -1 Unable to connect"));
-            Assert.Equal(0, client.Read(0, 1, 0, false).StatusCode);
+            // Async: the thread holds a queued read until the server runs, and a sync read would
+            // wait for it.
+            Assert.Equal(0, client.Read(0, 1, 0, true).StatusCode);
             client.RemoveGroup(0);
         }
 
@@ -159,6 +163,7 @@ namespace Tests
             Assert.Equal(0, client.Write(0, 1, new[] { 0 }, new[] { new OpcValue { Value = "1.25" } }, true).StatusCode);
             Assert.True(host.WaitFor("data 0"));
             Assert.Equal(1.25, host.Last(0));
+            Assert.True(host.WaitFor("completeWrite"));
             Assert.Equal(1, host.Count("completeWrite"));
             client.RemoveGroup(0);
         }

@@ -7,6 +7,9 @@ using Xunit;
 
 namespace Tests
 {
+    // Tests that use Windows Forms run one at a time: dialog tests find their forms among all
+    // open forms, and Mono's Windows Forms is not to be used from two threads at once.
+    [Collection("Windows Forms")]
     public class StudioOpcDialogTests
     {
         // Once a form of type T is open, runs act on it from a timer on the same thread.

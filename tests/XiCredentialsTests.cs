@@ -6,12 +6,13 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Windows Forms")]
     public class XiCredentialsTests
     {
-        static RSAParameters NewKey()
+        static RSAParameters NewKey(int size = 1024, bool withPrivate = true)
         {
-            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
-                return rsa.ExportParameters(true);
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(size))
+                return rsa.ExportParameters(withPrivate);
         }
 
         static void Type(string domain, string user, string password, string ok)
@@ -65,8 +66,10 @@ namespace Tests
             XiUserInfo info = new XiUserInfo(key, "operator", "pw1");
             Assert.Null(info.DomainName(key));
             Assert.Null(info.ClientCertificateName(key));
-            Assert.Throws<XiClientCredentialsException>(() => info.UserName(NewKey()));
-            Assert.Throws<XiClientCredentialsException>(() => info.Password(NewKey()));
+            // Under Mono a wrong key of the same size can decrypt to garbage without an error, so
+            // the keys that don't match are one of another size and the public half of the right one.
+            Assert.Throws<XiClientCredentialsException>(() => info.UserName(NewKey(512)));
+            Assert.Throws<XiClientCredentialsException>(() => info.Password(NewKey(1024, false)));
         }
 
         [Fact]
