@@ -1012,7 +1012,6 @@ namespace StudioOpcManaged.XmlClient
                     ItemValue[] itemValue = replyList.Items;
 
                     int oNChunks = _itemToItemValue.Length;
-                    int indexGroup = Convert.ToInt32(itemValue[0].ClientItemHandle);
 
                     if (callbacks != null)
                     {
