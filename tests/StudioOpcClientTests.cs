@@ -30,7 +30,7 @@ namespace Tests
             Assert.Equal("//plc1/Srv", new OpcConfig().GetOpcConfig(folder, "R").ServerUrl);
             Assert.Equal("http://localhost/a", new OpcConfig().GetOpcConfig(folder, "A").ServerUrl);
             Assert.False(client.SetConfig(folder, "Nope", host));
-            Assert.Equal(1, host.Count("trace Connection Nope"));
+            Assert.Equal(1, host.Count("trace Connection Nope could not be loaded: No saved connection is named Nope."));
         }
 
         [Fact]
@@ -46,7 +46,9 @@ namespace Tests
             Assert.False(client.SetSubscription(5, true, 100));
             Assert.False(client.EnableGroup(5, true));
             Assert.False(client.RemoveGroup(5));
-            Assert.Equal(-1, client.Read(5, 1, 0, false).StatusCode);
+            IStudioOpcStatus refused = client.Read(5, 1, 0, false);
+            Assert.Equal(-1, refused.StatusCode);
+            Assert.True(refused.IsBad);
             Assert.Equal(-1, client.Write(5, 1, new[] { 0 }, new[] { new OpcValue { Value = "1" } }, false).StatusCode);
             client.SetItem(1, 0, "x", "", true);
             Assert.False(client.SetActive(1, new[] { 2 }, new[] { true }));
@@ -60,7 +62,9 @@ namespace Tests
             StudioXmlOpcClient client = new StudioXmlOpcClient();
             client.SetConfig(OpcHost.ConfigFolder(OpcHost.Local("A", "disabled")), "A", host);
             client.AddGroup(0, 1, false, "");
-            Assert.Equal(0, client.Read(0, 1, 0, false).StatusCode);
+            IStudioOpcStatus status = client.Read(0, 1, 0, false);
+            Assert.Equal(0, status.StatusCode);
+            Assert.False(status.IsBad);
             Assert.Equal(1, host.Count("eReadStatus 0"));
         }
 
@@ -101,7 +105,7 @@ namespace Tests
             client.EnableGroup(0, true);
             Assert.True(host.WaitFor("eConnectionStatus -1 Unable to connect"));
             // Async: the thread holds a queued read until the server runs, and a sync read would
-            // wait for it.
+            // wait for it until its timeout.
             Assert.Equal(0, client.Read(0, 1, 0, true).StatusCode);
             client.RemoveGroup(0);
         }
@@ -113,6 +117,7 @@ namespace Tests
             StudioXmlOpcClient client = OpcHost.Connected(host, "read");
             IStudioOpcStatus status = client.Read(0, 3, 0, false);
             Assert.Equal(1, status.StatusCode);
+            Assert.False(status.IsBad);
             Assert.Equal(42.5, host.Last(0));
             Assert.Equal(3, host.Last(1));
             Assert.Equal(true, host.Last(2));
@@ -120,6 +125,58 @@ namespace Tests
             Assert.Equal(2, host.Count("completeRead"));
             Assert.Equal(1, host.Count("eReadStatus 1"));
             Assert.Equal((uint)Opc.Da.qualityBits.good, host.Data[0].Item2.StatusCode);
+            client.RemoveGroup(0);
+        }
+
+        [Fact]
+        public void AChunkSizeOfZeroReadsAndWritesEveryItemAtOnce()
+        {
+            OpcHost host = new OpcHost();
+            StudioXmlOpcClient client = OpcHost.Connected(host, "zero");
+            Assert.Equal(1, client.Read(0, 0, 0, false).StatusCode);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, host.Data.Select(d => d.Item1).OrderBy(i => i).ToArray());
+            Assert.Equal(1, client.Write(0, 0, new[] { 0, 3 }, new[] { new OpcValue { Value = "5.5" }, new OpcValue { Value = "8" } }, false).StatusCode);
+            Assert.Equal(5.5, host.Last(0));
+            Assert.Equal(8, host.Last(3));
+            client.RemoveGroup(0);
+        }
+
+        [Fact]
+        public void AReadOrWriteThatFailsIsReportedAsFailed()
+        {
+            OpcHost host = new OpcHost();
+            StudioXmlOpcClient client = OpcHost.Connected(host, "failed");
+            IStudioOpcStatus status = client.Write(0, 4, new[] { 0 }, new[] { new OpcValue { Value = "abc" } }, false);
+            Assert.Equal(-1, status.StatusCode);
+            Assert.True(status.IsBad);
+            // A node id that is no number leaves the item unset, so the group can't be read.
+            client.AddGroup(1, 2, false, "Plant/");
+            client.SetItem(1, 0, "Tank1/Level", "", true);
+            Assert.False(client.SetItem(1, 1, "Tank1/Pump", "x", true));
+            client.EnableGroup(1, true);
+            Assert.Equal(-1, client.Read(1, 2, 0, false).StatusCode);
+            client.RemoveGroup(0);
+            client.RemoveGroup(1);
+        }
+
+        [Fact]
+        public void WritingAnArrayElementKeepsTheOtherElements()
+        {
+            OpcHost host = new OpcHost();
+            StudioXmlOpcClient client = new StudioXmlOpcClient();
+            client.SetConfig(OpcHost.ConfigFolder(OpcHost.Local("Local", "arrays")), "Local", host);
+            client.AddGroup(0, 3, false, "Plant/Counters/");
+            client.SetItem(0, 0, "Samples", "0", true);
+            client.SetItem(0, 1, "Samples", "2", true);
+            client.SetItem(0, 2, "Limits", "1", true);
+            client.EnableGroup(0, true);
+            host.WaitFor("eConnectionStatus 1");
+            Assert.Equal(1, client.Write(0, 3, new[] { 2, 1 }, new[] { new OpcValue { Value = "9.5" }, new OpcValue { Value = "30" } }, false).StatusCode);
+            host.Clear();
+            client.Read(0, 3, 0, false);
+            Assert.Equal(1, host.Last(0));
+            Assert.Equal(30, host.Last(1));
+            Assert.Equal(9.5, host.Last(2));
             client.RemoveGroup(0);
         }
 

@@ -150,12 +150,13 @@ namespace Tests
                 Find<ComboBox>(f, "cmbIndex").SelectedIndex = 2;
                 Find<Button>(f, "btnOK").PerformClick();
             });
+            // The group's starting node ends with a separator, so its last segment is empty.
             string path = "", nodeId = "";
-            Assert.True(client.Browse(null, "Plant", ref path, ref nodeId, false));
-            Assert.Equal("/Counters/Samples", path);
+            Assert.True(client.Browse(null, "Plant/", ref path, ref nodeId, false));
+            Assert.Equal("Counters/Samples", path);
             Assert.Equal("2", nodeId);
 
-            client.AddGroup(0, 1, false, "Plant");
+            client.AddGroup(0, 1, false, "Plant/");
             client.SetItem(0, 0, path, nodeId, true);
             client.EnableGroup(0, true);
             host.WaitFor("eConnectionStatus 1");

@@ -46,14 +46,15 @@ namespace Tests
         [Fact]
         public void RefreshListsDiscoveredAndConfiguredServers()
         {
-            // The index of the server added or removed is the changed item.
+            // The server added is the changed item, at its index in the list.
             List<string> changes = new List<string>();
-            NotifyCollectionChangedEventHandler handler = (s, e) => changes.Add(e.Action + " " + e.NewItems[0]);
+            NotifyCollectionChangedEventHandler handler = (s, e) =>
+                changes.Add(e.Action + " " + ((XiServer)e.NewItems[0]).ServerEntry.ServerDescription.ServerDiscoveryUrl + " " + e.NewStartingIndex);
             XiClientClass.ServerList.CollectionChanged += handler;
             new XiClientClass();
             XiClientClass.ServerList.CollectionChanged -= handler;
             Assert.Equal(new[] { A, B, C }, Listed());
-            Assert.Equal(new[] { "Add 0", "Add 1", "Add 2" }, changes);
+            Assert.Equal(new[] { "Add " + A + " 0", "Add " + B + " 1", "Add " + C + " 2" }, changes);
             XiClientClass.RefreshServerList();
             Assert.Equal(3, XiClientClass.ServerList.Count);
         }
@@ -67,13 +68,13 @@ namespace Tests
             XiSubscription other = new XiSubscription(XiClientClass.ServerList[1]);
             Assert.Equal(2, XiClientClass.Subscriptions.Count);
             List<string> changes = new List<string>();
-            NotifyCollectionChangedEventHandler handler = (s, e) => changes.Add(e.Action + " " + e.OldItems[0]);
+            NotifyCollectionChangedEventHandler handler = (s, e) => changes.Add(e.Action + " " + (e.OldItems[0] == stale) + " " + e.OldStartingIndex);
             XiClientClass.ServerList.CollectionChanged += handler;
             Config("XiDiscoveryServer.config", B);
             XiClientClass.RefreshServerList();
             XiClientClass.ServerList.CollectionChanged -= handler;
             Assert.Equal(new[] { B, C }, Listed());
-            Assert.Equal(new[] { "Remove 0" }, changes);
+            Assert.Equal(new[] { "Remove True 0" }, changes);
             Assert.Same(other, XiClientClass.Subscriptions.Single());
             other.Dispose();
             Assert.Equal(0, XiClientClass.Subscriptions.Count);
@@ -87,6 +88,23 @@ namespace Tests
             XiClientBaseException ex = Assert.Throws<XiClientBaseException>(() => XiClientClass.RefreshServerList());
             Assert.Contains("plc.example.invalid", ex.Message);
             Assert.Equal(new[] { C }, Listed());
+        }
+
+        [Fact]
+        public void TheMeshIsSearchedPastADiscoveryServerThatFails()
+        {
+            XiClientClass.DiscoveryServerUrl = null;
+            Config("XiDiscoveryServerMesh.config", "http://plc.example.invalid:58000/XiDiscovery", "http://localhost:58000/XiDiscovery");
+            try
+            {
+                XiClientBaseException ex = Assert.Throws<XiClientBaseException>(() => XiClientClass.RefreshServerList());
+                Assert.Contains("plc.example.invalid", ex.Message);
+                Assert.Equal(new[] { A, B, C }, Listed());
+            }
+            finally
+            {
+                File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XiDiscoveryServerMesh.config"));
+            }
         }
 
         [Fact]

@@ -102,9 +102,18 @@ namespace Xi.Client.ApiClasses
                         List<String> urlList = Xi.Common.Support.PNRPHelper.ResolveServices("XiDiscoveryServerMesh");
                         if ((urlList != null) && (urlList.Count > 0))
                         {
+                            // A discovery server that fails is skipped, and its error reaches the
+                            // caller as with a set Discovery Server URL.
                             foreach (String url in urlList)
                             {
-                                UpdateServerList(url);
+                                try
+                                {
+                                    UpdateServerList(url);
+                                }
+                                catch (Exception e)
+                                {
+                                    refreshException = e;
+                                }
                             }
                         }
                     }
@@ -275,7 +284,7 @@ namespace Xi.Client.ApiClasses
                     // The index is looked up after appending, so the Add notification carries the
                     // position the server actually landed at.
                     int idx = _serverList.FindIndex(svr => Object.ReferenceEquals(svr, server));
-                    OnNotifyCollectionChanged(NotifyCollectionChangedAction.Add, idx);
+                    OnNotifyCollectionChanged(NotifyCollectionChangedAction.Add, server, idx);
                 }
             }
         }
@@ -286,12 +295,11 @@ namespace Xi.Client.ApiClasses
             {
                 if (_serverList.Contains(server))
                 {
-                    // The notification is raised before the removal so that idx still refers to
-                    // the server. Handlers run under the lock and still see the server in the
-                    // list.
+                    // idx is taken before the removal, so it is the position the server had.
+                    // Handlers run under the lock and no longer see the server in the list.
                     int idx = _serverList.FindIndex(srv => Object.ReferenceEquals(srv, server));
-                    OnNotifyCollectionChanged(NotifyCollectionChangedAction.Remove, idx);
                     _serverList.Remove(server);
+                    OnNotifyCollectionChanged(NotifyCollectionChangedAction.Remove, server, idx);
                 }
             }
         }
@@ -368,14 +376,14 @@ namespace Xi.Client.ApiClasses
             }
         }
 
-        private void OnNotifyCollectionChanged(NotifyCollectionChangedAction action, int idx)
+        private void OnNotifyCollectionChanged(NotifyCollectionChangedAction action, XiServer server, int idx)
         {
             // The handler is copied to a local first, so an unsubscribe between the null check and
             // the call cannot cause a NullReferenceException.
             NotifyCollectionChangedEventHandler tmp = this.CollectionChanged;
             if (null != tmp)
             {
-                tmp(this, new NotifyCollectionChangedEventArgs(action, idx));
+                tmp(this, new NotifyCollectionChangedEventArgs(action, server, idx));
             }
         }
         #endregion

@@ -52,16 +52,17 @@ namespace Xi.Client.Credentials {
         public static XiUserInfo GetXiUserInfo (RSAParameters encode) {
             // ShowDialog blocks until the user closes the dialog, so this must run on a thread
             // that can show Windows Forms UI.
-            UserNamePwdDlg dlg = new UserNamePwdDlg ();
-            dlg.ShowDialog ();
-            // Returning null on cancel means callers must check for null before passing the result
-            // to SetClientCredentials.
-            if (!dlg.Cancel) {
-                return new XiUserInfo (
-                    encode, dlg.DomainName, dlg.UserName, dlg.UserPassword
-                    );
-            } else {
-                return null;
+            using (UserNamePwdDlg dlg = new UserNamePwdDlg ()) {
+                dlg.ShowDialog ();
+                // Returning null on cancel means callers must check for null before passing the
+                // result to SetClientCredentials.
+                if (!dlg.Cancel) {
+                    return new XiUserInfo (
+                        encode, dlg.DomainName, dlg.UserName, dlg.UserPassword
+                        );
+                } else {
+                    return null;
+                }
             }
         }
 
@@ -74,14 +75,15 @@ namespace Xi.Client.Credentials {
         /// </param>
         public static XiUserInfo GetXiUserInfo (RSAParameters encode,
             string domainBackslashUserName) {
-            UserNamePwdDlg dlg = new UserNamePwdDlg (domainBackslashUserName);
-            dlg.ShowDialog ();
-            if (!dlg.Cancel) {
-                return new XiUserInfo (
-                    encode, dlg.DomainName, dlg.UserName, dlg.UserPassword
-                    );
-            } else {
-                return null;
+            using (UserNamePwdDlg dlg = new UserNamePwdDlg (domainBackslashUserName)) {
+                dlg.ShowDialog ();
+                if (!dlg.Cancel) {
+                    return new XiUserInfo (
+                        encode, dlg.DomainName, dlg.UserName, dlg.UserPassword
+                        );
+                } else {
+                    return null;
+                }
             }
         }
     }

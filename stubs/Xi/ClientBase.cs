@@ -67,11 +67,7 @@ namespace Xi.Client.Base
         public static List<ServerEntry> GetServers(string url)
         {
             XiEndpointDiscovery.Reach(url);
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XiDiscoveryServer.config");
-            if (!File.Exists(file))
-                return new List<ServerEntry>();
-            return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0)
-                .Select(XiEndpointDiscovery.Entry).ToList();
+            return Xi.Common.Support.ServerUrlConfigFile.Lines("XiDiscoveryServer.config").Select(XiEndpointDiscovery.Entry).ToList();
         }
     }
 

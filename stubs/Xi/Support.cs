@@ -1,5 +1,6 @@
 // Stand-in for the Xi common support library: the server URL config file and peer name
-// resolution (this machine has no peer mesh, so no name resolves).
+// resolution (this machine has no peer mesh: a peer name resolves from the file of that name,
+// <peer name>.config, in the application's folder, and without one to nothing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,15 @@ namespace Xi.Common.Support
         /// </summary>
         public static IEnumerable<string> GetServerUrls()
         {
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XiServerUrl.config");
+            return Lines("XiServerUrl.config");
+        }
+
+        /// <summary>
+        /// The non-empty lines of a file in the application's folder; none when it is missing.
+        /// </summary>
+        internal static List<string> Lines(string fileName)
+        {
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
             if (!File.Exists(file))
                 return new List<string>();
             return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
@@ -25,7 +34,7 @@ namespace Xi.Common.Support
     {
         public static List<string> ResolveServices(string peerName)
         {
-            return new List<string>();
+            return ServerUrlConfigFile.Lines(peerName + ".config");
         }
     }
 }

@@ -19,7 +19,7 @@ namespace StudioOpcManaged.XmlClient
         /// </summary>
         /// <param name="path"> Current Application Path</param>
         /// <param name="servername">Name of Connection to select</param>
-        /// <returns> Connection </returns>
+        /// <returns> Connection; an unknown name throws ArgumentException </returns>
         public Connection GetOpcConfig(string path, string servername)
         {
             Connection cn = new Connection();
@@ -27,10 +27,16 @@ namespace StudioOpcManaged.XmlClient
             // "C:\App\" gives "C:\App\OPCXMLCONFIG.xml".
             string filePath = path + "OPCXMLCONFIG.xml";
             XmlSerializer xs = new XmlSerializer(typeof(List<Connection>));
-            TextReader R = new StreamReader(filePath);
-            List<Connection> ncon = (List<Connection>)xs.Deserialize(R);
-            R.Close();
+            List<Connection> ncon;
+            using (TextReader R = new StreamReader(filePath))
+            {
+                ncon = (List<Connection>)xs.Deserialize(R);
+            }
             Connection nCon = ncon.Where(cn1 => cn1.ConnectionName == servername).FirstOrDefault();
+            if (nCon == null)
+            {
+                throw new ArgumentException(string.Format(Strings.ConnectionNotFound, servername));
+            }
             // Local hosts and names already given as http URLs are used as they are; otherwise the
             // URL is built from host and server, e.g. host "plc1" and server "Srv" give
             // "//plc1/Srv".
@@ -56,9 +62,11 @@ namespace StudioOpcManaged.XmlClient
             string context = null;
             string filePath = path + "OPCXMLCONFIG.xml";
             XmlSerializer xs = new XmlSerializer(typeof(List<Connection>));
-            TextReader R = new StreamReader(filePath);
-            List<Connection> ncon = (List<Connection>)xs.Deserialize(R);
-            R.Close();
+            List<Connection> ncon;
+            using (TextReader R = new StreamReader(filePath))
+            {
+                ncon = (List<Connection>)xs.Deserialize(R);
+            }
             List<Connection> nCon = ncon.Select(cn => cn).ToList<Connection>();
             foreach (Connection cn in nCon)
             {
@@ -81,9 +89,11 @@ namespace StudioOpcManaged.XmlClient
             {
                 string filePath = path + "OPCXMLCONFIG.xml";
                 XmlSerializer xs = new XmlSerializer(typeof(List<Connection>));
-                TextReader R = new StreamReader(filePath);
-                List<Connection> ncon = (List<Connection>)xs.Deserialize(R);
-                R.Close();
+                List<Connection> ncon;
+                using (TextReader R = new StreamReader(filePath))
+                {
+                    ncon = (List<Connection>)xs.Deserialize(R);
+                }
                 List<Connection> nCon = ncon.Select(cn => cn).ToList<Connection>();
                 // Get selected connection object
                 Connection Updatecon = (ncon.Where(cn => cn.ConnectionName == server)).FirstOrDefault();

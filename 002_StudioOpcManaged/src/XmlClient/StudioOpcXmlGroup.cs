@@ -377,6 +377,8 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
+                Trace(String.Format(Strings.ReadException, _number + 1, e.Message));
+                CompleteRead(null, null, null, _asyncReadCallBack);
             }
         }
 
@@ -412,7 +414,6 @@ namespace StudioOpcManaged.XmlClient
                                 StatusType.eReadStatus,
                                 new StudioXmlStatus(-1, String.Format(Strings.ReadError)));
                         }
-                        callbacks.OnCompleteRead(_number);
                     }
                     return;
                 }
@@ -476,7 +477,7 @@ namespace StudioOpcManaged.XmlClient
 
                 int nChunks = (ReadRequestPending.MaxItemsPerRead > 0)?_items.Length / ReadRequestPending.MaxItemsPerRead:1;
 
-                if (_items.Length % ReadRequestPending.MaxItemsPerRead != 0)
+                if (ReadRequestPending.MaxItemsPerRead > 0 && _items.Length % ReadRequestPending.MaxItemsPerRead != 0)
                 {
                     nChunks += 1;
                 }
@@ -488,7 +489,7 @@ namespace StudioOpcManaged.XmlClient
                     int startIndex = ii * ReadRequestPending.MaxItemsPerRead;
                     int toIndex = startIndex + ReadRequestPending.MaxItemsPerRead;
 
-                    if (toIndex > _items.Length)
+                    if (toIndex > _items.Length || ReadRequestPending.MaxItemsPerRead == 0)
                         toIndex = _items.Length;
 
                     int itemsToRead = toIndex - startIndex;
@@ -526,6 +527,7 @@ namespace StudioOpcManaged.XmlClient
                     StatusType.eReadStatus,
                     new StudioXmlStatus((int)-1, String.Format(Strings.ReadError)));
 
+                ReadRequestPending.Status = new StudioXmlStatus((int)-1, String.Format(Strings.ReadError));
                 ReadRequestPending.Completed.Set();
                 ReadRequestPending = null;
                 callbacks.Trace(String.Format(Strings.ReadGroupException, _number+1, e.Message));
@@ -600,6 +602,7 @@ namespace StudioOpcManaged.XmlClient
             catch (Exception e)
             {
                 Trace(String.Format(Strings.ReadException, _number+1, e.Message));
+                return false;
             }
 
             return true;
@@ -710,7 +713,7 @@ namespace StudioOpcManaged.XmlClient
                 // Retrieve Item types, so that data is written correctly
                 int nChunks = (WriteRequestPending.MaxItemsPerWrite > 0) ? _items.Length / WriteRequestPending.MaxItemsPerWrite : 1;
 
-                if (_items.Length % WriteRequestPending.MaxItemsPerWrite != 0)
+                if (WriteRequestPending.MaxItemsPerWrite > 0 && _items.Length % WriteRequestPending.MaxItemsPerWrite != 0)
                 {
                     nChunks += 1;
                 }
@@ -722,7 +725,7 @@ namespace StudioOpcManaged.XmlClient
                     int startIndex = ii * WriteRequestPending.MaxItemsPerWrite;
                     int toIndex = startIndex + WriteRequestPending.MaxItemsPerWrite;
 
-                    if (toIndex > _items.Length)
+                    if (toIndex > _items.Length || WriteRequestPending.MaxItemsPerWrite == 0)
                         toIndex = _items.Length;
 
                     int itemsToWrite = toIndex - startIndex;                    
@@ -733,7 +736,7 @@ namespace StudioOpcManaged.XmlClient
 
                 nChunks = (WriteRequestPending.MaxItemsPerWrite > 0) ? WriteRequestPending.values.Length / WriteRequestPending.MaxItemsPerWrite : 1;
 
-                if (WriteRequestPending.values.Length % WriteRequestPending.MaxItemsPerWrite != 0)
+                if (WriteRequestPending.MaxItemsPerWrite > 0 && WriteRequestPending.values.Length % WriteRequestPending.MaxItemsPerWrite != 0)
                 {
                     nChunks += 1;
                 }
@@ -750,7 +753,7 @@ namespace StudioOpcManaged.XmlClient
                     int startIndex = ii * WriteRequestPending.MaxItemsPerWrite;
                     int toIndex = startIndex + WriteRequestPending.MaxItemsPerWrite;
 
-                    if (toIndex > WriteRequestPending.values.Length)
+                    if (toIndex > WriteRequestPending.values.Length || WriteRequestPending.MaxItemsPerWrite == 0)
                         toIndex = WriteRequestPending.values.Length;
 
                     int itemsToWrite = toIndex - startIndex;
@@ -785,6 +788,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
+                WriteRequestPending.Status = new StudioXmlStatus((int)-1, String.Format(Strings.WriteError));
                 WriteRequestPending.Completed.Set();
                 WriteRequestPending = null;
                 callbacks.OnCompleteWrite(_number);
@@ -953,6 +957,7 @@ namespace StudioOpcManaged.XmlClient
             catch (Exception e)
             {
                 callbacks.Trace(string.Format(Strings.WriteException, _number+1, e.Message));
+                return false;
             }
 
             return true;
@@ -1025,7 +1030,7 @@ namespace StudioOpcManaged.XmlClient
                     {
                         for (int ii = 0; ii < itemValue.Length; ii++)
                         {
-                            var _itemValue = itemValue[_itemToItemValue[ii]];
+                            var _itemValue = itemValue[ii];
 
                             StudioOpcXmlItem[] items2 = _items.Where(g => g.ItemPath == _itemValue.ItemName).ToArray();
                                 
@@ -1042,7 +1047,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(string.Format(Strings.WriteException, _number+1, e.Message));
+                Trace(string.Format(Strings.WriteException, _number+1, e.Message));
             }
         }
 
@@ -1107,7 +1112,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
+                Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
             }
             return true;
         }
@@ -1123,7 +1128,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
+                Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
             }
 
             try
@@ -1192,7 +1197,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
+                Trace(string.Format(Strings.Errormessage, _number + 1, e.Message));
 
             }
         }

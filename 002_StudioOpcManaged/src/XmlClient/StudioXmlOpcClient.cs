@@ -49,11 +49,14 @@ namespace StudioOpcManaged.XmlClient
             }
         }
 
+        /// <summary>
+        /// Failures carry negative codes (-1 and HRESULTs); queued, disabled and good states do not.
+        /// </summary>
         public bool IsBad
         {
             get
             {
-                return true;
+                return _code < 0;
             }
         }
         #endregion
@@ -140,6 +143,8 @@ namespace StudioOpcManaged.XmlClient
        private const int E_FAIL = unchecked((int)0x80004005);
        private const int E_INVALIDARG = unchecked((int)0x80070057);
        private const int E_OUTOFMEMORY = unchecked((int)0x8007000E);
+       // How long a synchronous read or write waits for the communication thread.
+       private const int RequestTimeout = 30000;
 
        readonly OpcConfig _opcConfig = new OpcConfig();
        readonly Control _control = new Control();
@@ -204,12 +209,20 @@ namespace StudioOpcManaged.XmlClient
                                       where grp.Enable
                                       select grp;
                    // With no enabled group the thread tears the connection down and clears its own
-                   // reference, so the next EnableGroup(true) starts a new thread.
+                   // reference, so the next EnableGroup(true) starts a new thread. That is decided
+                   // under the lock, so a group enabled since the snapshot keeps this thread going.
                    if (nonDeadGroup.Count() == 0)
                    {
                        DestroyConnection();
-                       _communicationThread = null;
-                       break;
+                       lock (_groups)
+                       {
+                           if (!_groups.Values.Any(grp => grp.Enable))
+                           {
+                               _communicationThread = null;
+                               break;
+                           }
+                       }
+                       continue;
                    }
 
                    if (_xmlServer == null)
@@ -480,13 +493,15 @@ namespace StudioOpcManaged.XmlClient
        {
            try
            {
-               var f = new ConnectionForm(pszConfigPath, pszServer);
-               // Only Abort counts as failure; OK, Cancel and every other result return true.
-               if (f.ShowDialog(parent) == DialogResult.Abort)
+               using (var f = new ConnectionForm(pszConfigPath, pszServer))
                {
-                   return false;
+                   // Only Abort counts as failure; OK, Cancel and every other result return true.
+                   if (f.ShowDialog(parent) == DialogResult.Abort)
+                   {
+                       return false;
+                   }
+                   return true;
                }
-               return true;
            }
            catch (Exception ex)
            {
@@ -548,6 +563,7 @@ namespace StudioOpcManaged.XmlClient
                        {
                            retval = false;
                        }
+                       f.Dispose();
                    }
                    else
                    {
@@ -563,6 +579,7 @@ namespace StudioOpcManaged.XmlClient
                        {
                            retval = false;
                        }
+                       f.Dispose();
                    }
                }
 
@@ -661,7 +678,11 @@ namespace StudioOpcManaged.XmlClient
                        return false;
                    }
 
-                   _groups[nGroup].SetItem(nItem, pszItemPath, pszNodeId, bActive);
+                   // An item the group refuses (index out of range, node id not a number) fails.
+                   if (!_groups[nGroup].SetItem(nItem, pszItemPath, pszNodeId, bActive))
+                   {
+                       return false;
+                   }
                }
                return true;
            }
@@ -857,9 +878,12 @@ namespace StudioOpcManaged.XmlClient
                    return new StudioXmlStatus(0, string.Format(Strings.Reading));                  
                }
                
-               // A synchronous read blocks the caller until the thread signals completion, with no
-               // timeout, so it waits indefinitely if the group never performs the request.
-               request.Completed.WaitOne();
+               // A synchronous read blocks the caller until the thread signals completion; one the
+               // thread does not perform in time (server down, group disabled or removed) fails.
+               if (!request.Completed.WaitOne(RequestTimeout))
+               {
+                   return new StudioXmlStatus(-1, string.Format(Strings.ReadError));
+               }
                return request.Status;
 
            }
@@ -919,8 +943,12 @@ namespace StudioOpcManaged.XmlClient
                {
                    return new StudioXmlStatus(0, string.Format(Strings.Writing));                  
                }
-               // A synchronous write blocks without a timeout until the thread signals completion.
-               request.Completed.WaitOne();
+               // A synchronous write blocks until the thread signals completion, or fails after the
+               // timeout.
+               if (!request.Completed.WaitOne(RequestTimeout))
+               {
+                   return new StudioXmlStatus(-1, string.Format(Strings.WriteError));
+               }
                return request.Status;
            }
            catch (Exception ex)

@@ -74,7 +74,8 @@ namespace StudioOpcManaged.XmlClient
 
                     // Walks down the expanded tree one segment per level, starting below the node
                     // Show left selected. Segments may be split by '.', ',', '/' or '|'. E.g.
-                    // "A/B" selects child A, then its child B.
+                    // "A/B" selects child A, then its child B. A segment with no such child ends
+                    // the walk at the last node found.
                     if (_stpath != "")
                     {
                         TreeNode tvNode = new TreeNode();
@@ -83,6 +84,11 @@ namespace StudioOpcManaged.XmlClient
                         for (int i = 0; i < paths.Length; i++)
                         {
                             tvNode = tvBranches.SelectedNode.Nodes.Cast<TreeNode>().Where(tg => tg.Text == paths[i]).FirstOrDefault();
+                            if (tvNode == null)
+                            {
+                                tvNode = tvBranches.SelectedNode;
+                                break;
+                            }
                             tvBranches.SelectedNode = tvNode;
                         }
                     // The tree is replaced by the last node found, so only that branch stays
@@ -174,7 +180,8 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (System.Exception ex)
             {
-            
+                MessageBox.Show(ex.Message,
+                    string.Format(Strings.Studioopc));
             }
         }
 
