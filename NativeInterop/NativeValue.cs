@@ -1,6 +1,4 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Microsoft.VisualC;
 
 namespace NativeInterop
 {
@@ -9,21 +7,16 @@ namespace NativeInterop
     /// routines.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    [DebugInfoInPDB]
-    [NativeCppClass]
-    [MiscellaneousBits(64)]
     internal struct NativeValue
     {
-        [SpecialName]
         public static unsafe void Assign(NativeValue* p, NativeValue* s)
         {
-            Module1.mt(p, s);
+            NativeValueHelpers.Copy(p, s);
         }
 
-        [SpecialName]
         public static unsafe void Release(NativeValue* p)
         {
-            Module1.mz(p);
+            NativeValueHelpers.Clear(p);
         }
     }
 }

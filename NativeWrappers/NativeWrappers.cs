@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 //API Wrapper for the C language
 namespace NativeWrappers
@@ -54,10 +53,10 @@ namespace NativeWrappers
         protected Int32 m_nLastGetAllItemsStatus;
 
         //implement IDisposable Pattern
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose(bool disposing)
         {
             // Native cleanup runs only on an explicit Dispose call; a false argument does nothing.
-            if (t)
+            if (disposing)
             {
                 //cleanup unmanaged
                 this.CEasy_Destroy_PLC_Handler();

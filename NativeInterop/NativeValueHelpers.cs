@@ -3,12 +3,12 @@ namespace NativeInterop
     /// <summary>
     /// Native helpers for the 4-byte values of this module.
     /// </summary>
-    internal static class Module1
+    internal static class NativeValueHelpers
     {
         /// <summary>
         /// Copies the 4-byte value at s into p.
         /// </summary>
-        internal static unsafe void mt(NativeValue* p, NativeValue* s)
+        internal static unsafe void Copy(NativeValue* p, NativeValue* s)
         {
             *(int*)p = *(int*)s;
         }
@@ -16,7 +16,7 @@ namespace NativeInterop
         /// <summary>
         /// Releases the value at p, leaving it cleared.
         /// </summary>
-        internal static unsafe void mz(NativeValue* p)
+        internal static unsafe void Clear(NativeValue* p)
         {
             *(int*)p = 0;
         }
