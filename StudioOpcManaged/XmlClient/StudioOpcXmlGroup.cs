@@ -159,7 +159,7 @@ namespace StudioOpcManaged.XmlClient
         public bool SubscriptionEnabled { get { return _subscriptionEnabled; } }
         public bool Dead { get; set; }
 
-        public bool NeedSubscriptionPool
+        public bool NeedSubscriptionPoll
         {
             get
             {
@@ -170,7 +170,7 @@ namespace StudioOpcManaged.XmlClient
 					    return false;
                     }
 
-				    TimeSpan timeElapsed = DateTime.Now - _lastPool;
+				    TimeSpan timeElapsed = DateTime.Now - _lastPoll;
 
 				    if(timeElapsed.TotalMilliseconds > _publishRate) 
                     {
@@ -296,7 +296,7 @@ namespace StudioOpcManaged.XmlClient
 
         internal void OnSubscriptionData(ItemValue itemValue, IStudioOpcClientCallBacks callbacks)
         {
-			_lastPool = DateTime.Now;
+			_lastPoll = DateTime.Now;
 
             try
             {
@@ -315,10 +315,7 @@ namespace StudioOpcManaged.XmlClient
 
 				foreach(int index in _subscriptionItems[handle])
 				{
-                    if (itemValue.Value != null)
-					    OnDataChange(index, itemValue, callbacks, null);
-                    else
-                        OnDataChange(index, itemValue, callbacks, null);
+					OnDataChange(index, itemValue, callbacks, null);
 				}
             }
             catch (Exception e)
@@ -355,7 +352,7 @@ namespace StudioOpcManaged.XmlClient
                     callbacks.OnUpdateStatus(
                         _number,
                         StatusType.eReadStatus,
-                        new StudioXmlStatus((int)1, String.Format(Strings.Subscriptionstatus)));
+                        new StudioXmlStatus(1, String.Format(Strings.Subscriptionstatus)));
                 }
             }
             catch (Exception e)
@@ -371,14 +368,14 @@ namespace StudioOpcManaged.XmlClient
             try
             {
                 ReplyItemList replyList;
-                OPCError[] erros;
-                ReplyBase reply = _asyncReadServer.EndRead(ar, out replyList, out erros);
-                CompleteRead(reply, replyList, erros, _asyncReadCallBack, (int[])ar.AsyncState);
+                OPCError[] errors;
+                ReplyBase reply = _asyncServer.EndRead(ar, out replyList, out errors);
+                CompleteRead(reply, replyList, errors, _asyncCallBacks, (int[])ar.AsyncState);
             }
             catch (Exception e)
             {
                 Trace(String.Format(Strings.ReadException, _number + 1, e.Message));
-                CompleteRead(null, null, null, _asyncReadCallBack);
+                CompleteRead(null, null, null, _asyncCallBacks);
             }
         }
 
@@ -421,21 +418,21 @@ namespace StudioOpcManaged.XmlClient
                 {
                     ItemValue[] itemValue = replyList.Items;
 
-                    int oNChunks = _itemToItemValue.Length;
+                    int itemCount = _itemToItemValue.Length;
 
                     int indexGroup = Convert.ToInt32(itemValue[0].ClientItemHandle);
 
                     if (callbacks != null)
                     {
                         // pass data changes back to callback.
-                        for (int ii = 0; ii < oNChunks; ii++)
+                        for (int ii = 0; ii < itemCount; ii++)
                         {
                             OnDataChange(ii + indexGroup, itemValue[_itemToItemValue[ii]], callbacks, "Read");
                         }
                     }
                     else
                     {
-                        for (int ii = 0; ii < oNChunks; ii++)
+                        for (int ii = 0; ii < itemCount; ii++)
                         {
                             int nItem = ii + indexGroup;
 
@@ -467,8 +464,8 @@ namespace StudioOpcManaged.XmlClient
         {
             try
             {
-                _asyncReadServer = server;
-                _asyncReadCallBack = callbacks;
+                _asyncServer = server;
+                _asyncCallBacks = callbacks;
 
                 if (ReadRequestPending == null)
                 {
@@ -497,7 +494,7 @@ namespace StudioOpcManaged.XmlClient
                     if (!Read(server, callbacks, ii * ReadRequestPending.MaxItemsPerRead, itemsToRead, ReadRequestPending.MaxAging, ReadRequestPending.Async))
                     {
                         ReadRequestPending.Status = new StudioXmlStatus(
-                            (int)-1,
+                            -1,
                             String.Format(Strings.ReadError));
 
                         ReadRequestPending.Completed.Set();
@@ -508,13 +505,13 @@ namespace StudioOpcManaged.XmlClient
                 }
 
                 ReadRequestPending.Status = new StudioXmlStatus(
-                                (int)1,
+                                1,
                                 String.Format(Strings.ReadStatus));
 
                 callbacks.OnUpdateStatus(
                     _number,
                     StatusType.eReadStatus,
-                    new StudioXmlStatus((int)1, String.Format(Strings.ReadStatus)));
+                    new StudioXmlStatus(1, String.Format(Strings.ReadStatus)));
 
                 // clean up.
                 ReadRequestPending.Completed.Set();
@@ -525,9 +522,9 @@ namespace StudioOpcManaged.XmlClient
                 callbacks.OnUpdateStatus(
                     _number,
                     StatusType.eReadStatus,
-                    new StudioXmlStatus((int)-1, String.Format(Strings.ReadError)));
+                    new StudioXmlStatus(-1, String.Format(Strings.ReadError)));
 
-                ReadRequestPending.Status = new StudioXmlStatus((int)-1, String.Format(Strings.ReadError));
+                ReadRequestPending.Status = new StudioXmlStatus(-1, String.Format(Strings.ReadError));
                 ReadRequestPending.Completed.Set();
                 ReadRequestPending = null;
                 callbacks.Trace(String.Format(Strings.ReadGroupException, _number+1, e.Message));
@@ -586,9 +583,8 @@ namespace StudioOpcManaged.XmlClient
                 if (bAsync)
                 {
                     // the async reply is mapped with this request's own item map.
-                    object reqHandle = _itemToItemValue;
-                    _asyncReadCallBack = callbacks;
-                    server.BeginRead(options, itemList, ReadResult, reqHandle);
+                    _asyncCallBacks = callbacks;
+                    server.BeginRead(options, itemList, ReadResult, _itemToItemValue);
                 }
                 else
                 {
@@ -699,8 +695,8 @@ namespace StudioOpcManaged.XmlClient
 
         internal void PerformWriteRequest(XmlServer server, IStudioOpcClientCallBacks callbacks)
         {
-            _asyncReadServer = server;
-            _asyncReadCallBack = callbacks;
+            _asyncServer = server;
+            _asyncCallBacks = callbacks;
 
             if (WriteRequestPending == null)
             {
@@ -761,7 +757,7 @@ namespace StudioOpcManaged.XmlClient
                     if (!Write(server, callbacks, ii * WriteRequestPending.MaxItemsPerWrite, itemsToWrite, WriteRequestPending.values, WriteRequestPending.items, WriteRequestPending.Async))
                     {
                         WriteRequestPending.Status = new StudioXmlStatus(
-                            (int)-1,
+                            -1,
                             String.Format(Strings.WriteError));
 
                         WriteRequestPending.Completed.Set();
@@ -774,13 +770,13 @@ namespace StudioOpcManaged.XmlClient
                 }
 
                 WriteRequestPending.Status = new StudioXmlStatus(
-                            (int)1,
+                            1,
                             String.Format(Strings.WriteStatus));
 
                 callbacks.OnUpdateStatus(
                     _number,
                     StatusType.eWriteStatus,
-                    new StudioXmlStatus((int)1, String.Format(Strings.WriteStatus)));
+                    new StudioXmlStatus(1, String.Format(Strings.WriteStatus)));
 
                 WriteRequestPending.Completed.Set();
                 callbacks.OnCompleteWrite(_number);
@@ -788,7 +784,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                WriteRequestPending.Status = new StudioXmlStatus((int)-1, String.Format(Strings.WriteError));
+                WriteRequestPending.Status = new StudioXmlStatus(-1, String.Format(Strings.WriteError));
                 WriteRequestPending.Completed.Set();
                 WriteRequestPending = null;
                 callbacks.OnCompleteWrite(_number);
@@ -802,7 +798,7 @@ namespace StudioOpcManaged.XmlClient
             {
                 Dictionary<string, int> map = new Dictionary<string, int>();
                 WriteRequestItemList itemList = new WriteRequestItemList();
-                List<ItemValue> itemList2 = new List<ItemValue>();
+                List<ItemValue> valueList = new List<ItemValue>();
                 _itemToItemValue = new int[count];
                 for (int ii = 0; ii < count; ii++)
                 {
@@ -817,8 +813,7 @@ namespace StudioOpcManaged.XmlClient
 
                         if (_items[items[ii + startIndex]].IsArray)
                         {
-                            Array arrayValue = item.ArrayValue as Array;                            
-                            arrayValue = itemList2[_itemToItemValue[ii]].Value as Array;
+                            Array arrayValue = valueList[_itemToItemValue[ii]].Value as Array;
                             string type = "";
 
                             if (item.DataType.Name.Contains("["))
@@ -830,10 +825,10 @@ namespace StudioOpcManaged.XmlClient
                                 type = item.DataType.Name;
                             }
                             // build the value 
-                            System.Type type2 = System.Type.GetType("System." + type);
+                            System.Type elementType = System.Type.GetType("System." + type);
                             if (values[ii + startIndex].Value.ToString() != "")
                             {
-                                if (type2.FullName.ToString() == "System.Boolean")
+                                if (elementType.FullName.ToString() == "System.Boolean")
                                 {
                                     if (values[ii + startIndex].Value.ToString() == "0")
                                         itemValue.Value = false;
@@ -842,7 +837,7 @@ namespace StudioOpcManaged.XmlClient
                                     arrayValue.SetValue(itemValue.Value, _items[items[ii + startIndex]].ArrayIndex);
                                 }
                                 else
-                                    arrayValue.SetValue(Convert.ChangeType(values[ii + startIndex].Value, type2), _items[items[ii + startIndex]].ArrayIndex);                          
+                                    arrayValue.SetValue(Convert.ChangeType(values[ii + startIndex].Value, elementType), _items[items[ii + startIndex]].ArrayIndex);                          
                             }
                             continue;
                         }
@@ -870,8 +865,8 @@ namespace StudioOpcManaged.XmlClient
                     }
                     else
                     {
-                        map.Add(item.ItemPath, itemList2.Count);
-                        _itemToItemValue[ii] = itemList2.Count;                        
+                        map.Add(item.ItemPath, valueList.Count);
+                        _itemToItemValue[ii] = valueList.Count;                        
                         itemValue.ItemName = item.ItemPath;                      
 
                         if (_items[items[ii + startIndex]].IsArray)
@@ -887,10 +882,10 @@ namespace StudioOpcManaged.XmlClient
                                 type = item.DataType.Name;
                             }
                             // build the value 
-                            System.Type type2 = System.Type.GetType("System." + type);
+                            System.Type elementType = System.Type.GetType("System." + type);
                             if (values[ii + startIndex].Value.ToString() != "")
                             {
-                                if (type2.FullName.ToString() == "System.Boolean")
+                                if (elementType.FullName.ToString() == "System.Boolean")
                                 {
                                     if (values[ii + startIndex].Value.ToString() == "0")
                                         itemValue.Value = false;
@@ -899,7 +894,7 @@ namespace StudioOpcManaged.XmlClient
                                     arrayValue.SetValue(itemValue.Value, _items[items[ii + startIndex]].ArrayIndex);
                                 }
                                 else
-                                    arrayValue.SetValue(Convert.ChangeType(values[ii + startIndex].Value, type2), _items[items[ii + startIndex]].ArrayIndex);
+                                    arrayValue.SetValue(Convert.ChangeType(values[ii + startIndex].Value, elementType), _items[items[ii + startIndex]].ArrayIndex);
                             }
                             itemValue.Value = arrayValue;                            
                         }
@@ -921,12 +916,12 @@ namespace StudioOpcManaged.XmlClient
                                 itemValue.Value = values[ii + startIndex].Value;
                         }
                         itemValue.ClientItemHandle = items[ii + startIndex].ToString();                        
-                        itemList2.Add(itemValue);
+                        valueList.Add(itemValue);
                     }
                 }
 
                 // build request.
-                itemList.Items = itemList2.ToArray();
+                itemList.Items = valueList.ToArray();
 
                 // specify request options.
                 RequestOptions options = new RequestOptions();
@@ -940,10 +935,9 @@ namespace StudioOpcManaged.XmlClient
                 if (bAsync)
                 {
                     // the async reply is mapped with this request's own item map.
-                    object reqHandle = _itemToItemValue;
-                    _asyncReadCallBack = callbacks;
+                    _asyncCallBacks = callbacks;
 
-                    server.BeginWrite(options, itemList, true, WriteResult, reqHandle);
+                    server.BeginWrite(options, itemList, true, WriteResult, _itemToItemValue);
                 }
                 else
                 {
@@ -968,9 +962,9 @@ namespace StudioOpcManaged.XmlClient
             try
             {
                 ReplyItemList replyList;
-                OPCError[] erros;
-                ReplyBase reply = _asyncReadServer.EndWrite(ar, out replyList, out erros);
-                CompleteWrite(reply, replyList, erros, _asyncReadCallBack, (int[])ar.AsyncState);
+                OPCError[] errors;
+                ReplyBase reply = _asyncServer.EndWrite(ar, out replyList, out errors);
+                CompleteWrite(reply, replyList, errors, _asyncCallBacks, (int[])ar.AsyncState);
             }
             catch (Exception e)
             {
@@ -1016,12 +1010,12 @@ namespace StudioOpcManaged.XmlClient
                 {
                     ItemValue[] itemValue = replyList.Items;
 
-                    int oNChunks = _itemToItemValue.Length;
+                    int itemCount = _itemToItemValue.Length;
 
                     if (callbacks != null)
                     {
                         // pass data changes back to callback.
-                        for (int ii = 0; ii < oNChunks; ii++)
+                        for (int ii = 0; ii < itemCount; ii++)
                         {
                             OnDataChange(Convert.ToInt32(itemValue[_itemToItemValue[ii]].ClientItemHandle), itemValue[_itemToItemValue[ii]], callbacks, "Write");
                         }
@@ -1030,15 +1024,15 @@ namespace StudioOpcManaged.XmlClient
                     {
                         for (int ii = 0; ii < itemValue.Length; ii++)
                         {
-                            var _itemValue = itemValue[ii];
+                            var replyItem = itemValue[ii];
 
-                            StudioOpcXmlItem[] items2 = _items.Where(g => g.ItemPath == _itemValue.ItemName).ToArray();
+                            StudioOpcXmlItem[] matchingItems = _items.Where(g => g.ItemPath == replyItem.ItemName).ToArray();
                                 
-                            for (int kk = 0; kk < items2.Count(); kk++)
+                            for (int kk = 0; kk < matchingItems.Count(); kk++)
                             {
-                                if (_itemValue.ResultID == null && _itemValue.Value != null)
+                                if (replyItem.ResultID == null && replyItem.Value != null)
                                 {
-                                    items2[kk].ArrayValue = _itemValue.Value;
+                                    matchingItems[kk].ArrayValue = replyItem.Value;
                                 }
                             }
                         }     
@@ -1060,7 +1054,7 @@ namespace StudioOpcManaged.XmlClient
                 ReadRequestItemList itemList = new ReadRequestItemList();
                 List<ReadRequestItem> items = new List<ReadRequestItem>();
 
-                StudioOpcXmlItem[] arrays = _items.Where(arcnt => arcnt.IsArray).ToArray();
+                StudioOpcXmlItem[] arrays = _items.Where(item => item.IsArray).ToArray();
                 
 
                 if (arrays.Count() == 0)
@@ -1121,9 +1115,9 @@ namespace StudioOpcManaged.XmlClient
         {
             try
             {
-                StudioOpcXmlItem[] arrays = _items.Where(item => (item.DataType == null)).ToArray();                
+                StudioOpcXmlItem[] untypedItems = _items.Where(item => (item.DataType == null)).ToArray();                
 
-                if(arrays.Count() == 0)
+                if(untypedItems.Count() == 0)
                     return;
             }
             catch (Exception e)
@@ -1182,9 +1176,8 @@ namespace StudioOpcManaged.XmlClient
                 if (bAsync)
                 {
                     // the async reply is mapped with this request's own item map.
-                    object reqHandle = _itemToItemValue;
-                    _asyncReadCallBack = callbacks;
-                    server.BeginRead(options, itemList, ReadResult, reqHandle);
+                    _asyncCallBacks = callbacks;
+                    server.BeginRead(options, itemList, ReadResult, _itemToItemValue);
                 }
                 else
                 {
@@ -1204,9 +1197,9 @@ namespace StudioOpcManaged.XmlClient
 
         private void Trace(string s)
         {
-            if (_asyncReadCallBack != null)
+            if (_asyncCallBacks != null)
             {
-                _asyncReadCallBack.Trace(s);
+                _asyncCallBacks.Trace(s);
             }
 
         }
@@ -1215,9 +1208,9 @@ namespace StudioOpcManaged.XmlClient
         #region Private Fields       
 
         private List<List<int>> _subscriptionItems;
-		private DateTime _lastPool;
-        private XmlServer _asyncReadServer;
-        private IStudioOpcClientCallBacks _asyncReadCallBack;
+		private DateTime _lastPoll;
+        private XmlServer _asyncServer;
+        private IStudioOpcClientCallBacks _asyncCallBacks;
         private int[] _itemToItemValue;
         #endregion
     }

@@ -78,12 +78,12 @@ namespace StudioOpcManaged.XmlClient
             set { _itemIndex = value; }
         }
 
-        public StudioOpcXmlItem(string pszItemPath, int arrayIndex, bool bActive, int nItem,string strartingNode)
+        public StudioOpcXmlItem(string pszItemPath, int arrayIndex, bool bActive, int nItem,string startingNode)
         {
             _arrayIndex = arrayIndex;
             _active = bActive;
             _itemIndex = nItem;
-            _itemPath = strartingNode + pszItemPath;
+            _itemPath = startingNode + pszItemPath;
         }
         public string ItemPath
         {
@@ -179,14 +179,14 @@ namespace StudioOpcManaged.XmlClient
                    // Dead groups are found in the previous snapshot, because RemoveGroup has
                    // already taken them out of _groups, so their subscriptions can only be
                    // cancelled from here.
-                   List<StudioOpcXmlGroup> _groupsToRemove = new List<StudioOpcXmlGroup>();
+                   List<StudioOpcXmlGroup> groupsToRemove = new List<StudioOpcXmlGroup>();
                    lock (_groups)
                    {
                        foreach (var grp in _groupsThread.Values)
                        {
                            if (grp.Dead)
                            {
-                               _groupsToRemove.Add(grp);
+                               groupsToRemove.Add(grp);
                            }
                        }
                        // The rest of the pass works on this copy, so API calls may change _groups
@@ -199,19 +199,19 @@ namespace StudioOpcManaged.XmlClient
                    }
                    if (_xmlServer != null)
                    {
-                       foreach (var grp in _groupsToRemove)
+                       foreach (var grp in groupsToRemove)
                        {
                            grp.CancelSubscription(_xmlServer);
                        }
                    }
 
-                   var nonDeadGroup = from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
+                   var enabledGroups = from grp in _groupsThread.Values
                                       where grp.Enable
                                       select grp;
                    // With no enabled group the thread tears the connection down and clears its own
                    // reference, so the next EnableGroup(true) starts a new thread. That is decided
                    // under the lock, so a group enabled since the snapshot keeps this thread going.
-                   if (nonDeadGroup.Count() == 0)
+                   if (enabledGroups.Count() == 0)
                    {
                        DestroyConnection();
                        lock (_groups)
@@ -238,11 +238,11 @@ namespace StudioOpcManaged.XmlClient
                        }
                        catch (Exception) { }
                    }
-                   TimeSpan sinceLastBrowse = DateTime.Now - _lastGetStatus;
+                   TimeSpan sinceLastStatus = DateTime.Now - _lastGetStatus;
                    // CheckConnectionState resets this event, so an unsignaled event forces an
                    // immediate status check even when the 10 s interval has not elapsed.
                    var isSignaled=_connectionStateWait.WaitOne(0, false);
-                   if (sinceLastBrowse.TotalMilliseconds > 10000 || isSignaled == false)
+                   if (sinceLastStatus.TotalMilliseconds > 10000 || isSignaled == false)
                    {
                        try
                        {
@@ -259,7 +259,7 @@ namespace StudioOpcManaged.XmlClient
                    // test, so pending read/write requests stay queued until it is.
                    if (_isStatusOk)
                    {
-                       PoolSubscription();
+                       PollSubscription();
                        PerformReads();
                        PerformWrites();
                    }
@@ -305,10 +305,10 @@ namespace StudioOpcManaged.XmlClient
                // Only running and test states let the thread exchange data.
                _isStatusOk = reply.ServerState == serverState.running || reply.ServerState == serverState.test;
 
-               var nonDeadGroup = from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
+               var enabledGroups = from grp in _groupsThread.Values
                                   where grp.Enable
                                   select grp;
-               foreach (var grp in nonDeadGroup)
+               foreach (var grp in enabledGroups)
                {
                    _callBacks.OnUpdateStatus(grp.Number, StatusType.eConnectionStatus, new StudioXmlStatus((int)reply.ServerState + 1, reply.ServerState.ToString()));
                }
@@ -317,10 +317,10 @@ namespace StudioOpcManaged.XmlClient
            catch (Exception ex)
            {
                _isStatusOk = false;
-               var nonDeadGroup = from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
+               var enabledGroups = from grp in _groupsThread.Values
                                   where grp.Enable
                                   select grp;
-               foreach (var grp in nonDeadGroup)
+               foreach (var grp in enabledGroups)
                {
                    // Exception messages are matched by text to choose an HRESULT; any other
                    // message is reported with code -1.
@@ -351,7 +351,7 @@ namespace StudioOpcManaged.XmlClient
        /// Pushes the configured ping rate into each enabled group, lets it create or update its
        /// subscription, then polls each group that needs a refresh, one handle per call.
        /// </summary>
-       private void PoolSubscription()
+       private void PollSubscription()
        {
            try
            {
@@ -364,8 +364,8 @@ namespace StudioOpcManaged.XmlClient
                        grp.UpdateSubscription(_xmlServer, _callBacks);
                    }
                }
-               var grouplst = (from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
-                               where grp.NeedSubscriptionPool == true && grp.Enable == true
+               var grouplst = (from grp in _groupsThread.Values
+                               where grp.NeedSubscriptionPoll == true && grp.Enable == true
                                select grp).ToArray();
                if (grouplst.Count() == 0)
                    return;
@@ -438,7 +438,7 @@ namespace StudioOpcManaged.XmlClient
        {
            try
            {
-               var grouplst = from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
+               var grouplst = from grp in _groupsThread.Values
                               where grp.ReadRequestPending != null
                               select grp;
                foreach (var grp in grouplst)
@@ -455,7 +455,7 @@ namespace StudioOpcManaged.XmlClient
        {
            try
            {
-               var grouplst = from grp in _groupsThread.Values.Cast<StudioOpcXmlGroup>()
+               var grouplst = from grp in _groupsThread.Values
                               where grp.WriteRequestPending != null
                               select grp;
                foreach (var grp in grouplst)
@@ -786,12 +786,12 @@ namespace StudioOpcManaged.XmlClient
                        _groups[nGroup].SetSubscription(bEnable, 0, true);
                    }
 
-                   var nonDeadGroup = from grp in _groups.Values.Cast<StudioOpcXmlGroup>()
+                   var enabledGroups = from grp in _groups.Values
                                       where grp.Enable
                                       select grp;
                    // Starting here, under the lock, is the only place the communication thread is
                    // created.
-                   if (nonDeadGroup.Count() > 0)
+                   if (enabledGroups.Count() > 0)
                    {
                        if (_communicationThread == null)
                        {

@@ -79,7 +79,6 @@ namespace StudioOpcManaged.XmlClient
                     if (_stpath != "")
                     {
                         TreeNode tvNode = new TreeNode();
-                        var tvNodeCollection = tvBranches.SelectedNode.Nodes;
                         var paths = _stpath.Split('.', ',', '/', '|');
                         for (int i = 0; i < paths.Length; i++)
                         {
@@ -193,7 +192,6 @@ namespace StudioOpcManaged.XmlClient
                 // read returned an array.
                 if (cmbIndex.SelectedItem !=null)
                 {
-                    var SelectedArray = cmbIndex.SelectedItem.ToString();
                 _selectedNode = tbItem.Text;
                 _arrayIndex = cmbIndex.SelectedItem.ToString();
                 }

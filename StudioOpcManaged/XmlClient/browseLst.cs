@@ -11,7 +11,7 @@ namespace StudioOpcManaged.XmlClient
         private string _selectedNode;
         private System.Windows.Forms.Button btnOK;
         private string stpath;
-        private string Path1;
+        private string _path;
         private XmlServer _xmlSrv;
 
         private Button btncancel;
@@ -42,7 +42,7 @@ namespace StudioOpcManaged.XmlClient
             InitializeComponent();
             _xmlSrv = server;
             stpath = pszStartingPath;
-            Path1 = pszPath;
+            _path = pszPath;
         }
 
         private void browseLst_Load(object sender, System.EventArgs e)
