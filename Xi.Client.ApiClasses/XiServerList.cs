@@ -73,7 +73,6 @@ namespace Xi.Client.ApiClasses
         public void Refresh()
         {
             Exception refreshException = null;
-            XiServer server;
 
             // The lock is held for the whole refresh, network calls included. Add, Remove and Find
             // take the same lock, so they wait until the refresh ends. Remove can still be called
@@ -84,8 +83,7 @@ namespace Xi.Client.ApiClasses
                 // for servers it finds, so anything still false at the end is stale.
                 foreach (XiServer svr in _serverList)
                 {
-                    server = svr as XiServer;
-                    server.ServerEntryObtainable = false;
+                    svr.ServerEntryObtainable = false;
                 }
 
                 ////////////////////////////////////////////////////////////////////////////////////
@@ -170,21 +168,18 @@ namespace Xi.Client.ApiClasses
                 // _serverList while enumerating it would throw InvalidOperationException.
                 foreach (XiServer svr in _serverList)
                 {
-                    server = svr as XiServer;
-
                     // Only servers that came from discovery are dropped; an unobtainable server
                     // with Discovered false stays in the list.
-                    if ((!server.ServerEntryObtainable) && (server.Discovered))
-                        discardList.Add(server);
+                    if ((!svr.ServerEntryObtainable) && (svr.Discovered))
+                        discardList.Add(svr);
                 }
 
                 foreach (XiServer svr in discardList)
                 {
-                    server = svr as XiServer;
-                    Remove(server);
+                    Remove(svr);
                     // Remove runs before Dispose, so CollectionChanged handlers still get a live
                     // server.
-                    server.Dispose();
+                    svr.Dispose();
                 }
             }
 

@@ -178,17 +178,17 @@ namespace Xi.Client.Credentials {
         public string DomainName (RSAParameters decode) {
             if (_domainNameValid) {
                 try {
-                    byte[] out1;
+                    byte[] plainBytes;
 
                     using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider ()) {
                         RSA.ImportParameters (decode);
-                        out1 = RSA.Decrypt (_domainName, false);
+                        plainBytes = RSA.Decrypt (_domainName, false);
                     }//end of using
 
                     UnicodeEncoding ByteConverter = new UnicodeEncoding ();
                     // UnicodeEncoding must match the encoding used in the constructors, otherwise
                     // the text would decode incorrectly.
-                    return ByteConverter.GetString (out1);
+                    return ByteConverter.GetString (plainBytes);
                 } catch (Exception ex) {
                     _DomainNameExMsg = ex.Message;
                     throw new XiClientCredentialsException (
@@ -206,15 +206,15 @@ namespace Xi.Client.Credentials {
         public string UserName (RSAParameters decode) {
             if (_userNameValid) {
                 try {
-                    byte[] out1;
+                    byte[] plainBytes;
 
                     using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider ()) {
                         RSA.ImportParameters (decode);
-                        out1 = RSA.Decrypt (_userName, false);
+                        plainBytes = RSA.Decrypt (_userName, false);
                     }//end of using
 
                     UnicodeEncoding ByteConverter = new UnicodeEncoding ();
-                    return ByteConverter.GetString (out1);
+                    return ByteConverter.GetString (plainBytes);
                 } catch (Exception ex) {
                     _UserNameExMsg = ex.Message;
                     throw new XiClientCredentialsException (
@@ -231,15 +231,15 @@ namespace Xi.Client.Credentials {
         public string Password (RSAParameters decode) {
             if (_passwordValid) {
                 try {
-                    byte[] out2;
+                    byte[] plainBytes;
 
                     using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider ()) {
                         RSA.ImportParameters (decode);
-                        out2 = RSA.Decrypt (_password, false);
+                        plainBytes = RSA.Decrypt (_password, false);
                     }//end of using
 
                     UnicodeEncoding ByteConverter = new UnicodeEncoding ();
-                    return ByteConverter.GetString (out2);
+                    return ByteConverter.GetString (plainBytes);
                 } catch (Exception ex) {
                     _PasswordExMsg = ex.Message;
                     throw new XiClientCredentialsException (
@@ -256,15 +256,15 @@ namespace Xi.Client.Credentials {
         public string ClientCertificateName (RSAParameters decode) {
             if (_clientCertificateNameValid) {
                 try {
-                    byte[] out2;
+                    byte[] plainBytes;
 
                     using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider ()) {
                         RSA.ImportParameters (decode);
-                        out2 = RSA.Decrypt (_clientCertificateName, false);
+                        plainBytes = RSA.Decrypt (_clientCertificateName, false);
                     }//end of using
 
                     UnicodeEncoding ByteConverter = new UnicodeEncoding ();
-                    return ByteConverter.GetString (out2);
+                    return ByteConverter.GetString (plainBytes);
                 } catch (Exception ex) {
                     _ClientCertificateNameExMsg = ex.Message;
                     throw new XiClientCredentialsException (
@@ -281,15 +281,15 @@ namespace Xi.Client.Credentials {
         public string ServerCertificateName (RSAParameters decode) {
             if (_serverCertificateNameValid) {
                 try {
-                    byte[] out2;
+                    byte[] plainBytes;
 
                     using (RSACryptoServiceProvider RSA = new RSACryptoServiceProvider ()) {
                         RSA.ImportParameters (decode);
-                        out2 = RSA.Decrypt (_serverCertificateName, false);
+                        plainBytes = RSA.Decrypt (_serverCertificateName, false);
                     }//end of using
 
                     UnicodeEncoding ByteConverter = new UnicodeEncoding ();
-                    return ByteConverter.GetString (out2);
+                    return ByteConverter.GetString (plainBytes);
                 } catch (Exception ex) {
                     _ServerCertificateNameExMsg = ex.Message;
                     throw new XiClientCredentialsException (
